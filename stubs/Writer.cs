@@ -2,6 +2,7 @@
 // stand-in's line form, so it can be read back as a source. See README.md.
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer.SysWriterCommon;
 
@@ -60,7 +61,7 @@ namespace PSTWriter
 
     internal class FileWriter : IWriter
     {
-        private readonly string _string_path;
+        private readonly FileStream _stream;
         private readonly long _long_sizeLimit;
         private readonly HashSet<object> _folders = new HashSet<object>();
 
@@ -68,19 +69,19 @@ namespace PSTWriter
         public event ExportFailure OnExportFailure;
 
         /// <summary>
-        /// Creates the file when it is missing and keeps what is there; throws when it can't.
+        /// Creates the file when it is missing and keeps what is there; throws when it can't. The
+        /// file stays open for appending, shared, since the project never closes a writer.
         /// </summary>
         public FileWriter(CreateWriterParams p_objParams)
         {
-            _string_path = p_objParams.p_strPath;
+            _stream = new FileStream(p_objParams.p_strPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
             _long_sizeLimit = p_objParams.SizeLimit;
-            File.AppendAllText(_string_path, string.Empty);
         }
 
         public void AddFolder(Folder p_objFolder)
         {
             _folders.Add(p_objFolder.m_objFolderID);
-            File.AppendAllText(_string_path, "Folder," + p_objFolder.m_folderPath + "\n");
+            WriteLine("Folder," + p_objFolder.m_folderPath);
         }
 
         /// <summary>
@@ -91,13 +92,23 @@ namespace PSTWriter
         {
             bool calendar = p_objCreateParams.objGenericMsgItem.m_objIPMClassType == IPMClassType.CALENDAR;
             ItemInfo info = new ItemInfo() { Type = calendar ? ItemType.NOTES_CALENDAR : ItemType.NOTES_MAIL };
-            if (_folders.Contains(p_objFolder.m_objFolderID) && new FileInfo(_string_path).Length < _long_sizeLimit)
+            if (_folders.Contains(p_objFolder.m_objFolderID) && _stream.Length < _long_sizeLimit)
             {
-                File.AppendAllText(_string_path, (calendar ? "Calendar," : "Mail,") + p_objFolder.m_folderPath + "\n");
+                WriteLine((calendar ? "Calendar," : "Mail,") + p_objFolder.m_folderPath);
                 OnExportSuccess?.Invoke(info);
             }
             else
                 OnExportFailure?.Invoke(info);
+        }
+
+        /// <summary>
+        /// Each line reaches the file at once.
+        /// </summary>
+        private void WriteLine(string line)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(line + "\n");
+            _stream.Write(bytes, 0, bytes.Length);
+            _stream.Flush();
         }
     }
 }

@@ -46,7 +46,8 @@ namespace Scanner.Tests
                 string csv = run.Write("list.csv", "Path", a, b);
                 string folder = Directory.CreateDirectory(Path.Combine(run.Dir, "out")).FullName;
 
-                run.Start("", csv + "," + folder + ",secret,False");
+                // A production folder relative to the working directory, as the README's example has.
+                run.Start("", csv + ",out,secret,False");
 
                 Assert.Equal(new[] { "Folder,Inbox", "Mail,Inbox" }, File.ReadAllLines(Path.Combine(folder, "a.pst")));
                 Assert.Equal(new[] { "Folder,Sent", "Mail,Sent" }, File.ReadAllLines(Path.Combine(folder, "b.pst")));

@@ -30,11 +30,15 @@ namespace Scanner.Tests
             return path;
         }
 
-        /// <summary>Starts the program with these arguments and console input; returns its output.</summary>
+        /// <summary>
+        /// Starts the program in the run's folder, with these arguments and console input; returns
+        /// its output.
+        /// </summary>
         public string Start(string input, params string[] args)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(_string_app, "Scanner.exe") + "\" " + string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")))
             {
+                WorkingDirectory = Dir,
                 UseShellExecute = false,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
