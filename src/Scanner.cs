@@ -14,7 +14,7 @@ namespace Scanner
     {
         private string _CLASS_NAME = " Scanner ";
         /// <summary>
-        /// Defaults to merging into one PST when the flag cannot be parsed as a boolean.
+        /// Defaults to merging into one PST when the flag is absent or cannot be parsed as a boolean.
         /// </summary>
         private bool _merge = true;
 
@@ -30,8 +30,8 @@ namespace Scanner
             string reportFile = string.Empty;
             try
             {
-                // The argument is split as csv,production,password,report. With fewer than four
-                // fields, indexing throws, the error is logged, and no file is processed.
+                // The argument is split as csv,production,password,report[,merge]. With fewer than
+                // four fields, indexing throws, the error is logged, and no file is processed.
                 string[] param = inputData.Split(',');
                 csvFile = param[0];
                 productionFile = param[1];
@@ -39,8 +39,10 @@ namespace Scanner
                 report = param[3];
                 try
                 {
-                    // A failed parse is logged only, and the default flag above is kept.
-                    _merge = Convert.ToBoolean(param[3]);
+                    // The merge flag is the optional fifth field. A failed parse is logged only,
+                    // and the default flag above is kept.
+                    if (param.Length > 4)
+                        _merge = Convert.ToBoolean(param[4]);
                 }
                 catch (Exception ex)
                 {

@@ -21,6 +21,21 @@ namespace Scanner.Tests
         }
 
         [Fact]
+        public void MergeFlagThatDoesNotParseIsLoggedAndMergingKept()
+        {
+            using (ScannerRun run = new ScannerRun())
+            {
+                string csv = run.Write("list.csv", "Path", run.Write("a.nsf", "Folder,Inbox"), run.Write("b.nsf", "Folder,Sent"));
+                string production = Path.Combine(run.Dir, "out.pst");
+
+                run.Start("", csv + "," + production + ",secret,Batch1,maybe");
+
+                Assert.Contains("| Scanner | Start |", run.Log());
+                Assert.Equal(new[] { "Folder,Inbox", "Folder,Sent" }, File.ReadAllLines(production));
+            }
+        }
+
+        [Fact]
         public void FewerThanFourFieldsProcessNothing()
         {
             using (ScannerRun run = new ScannerRun())

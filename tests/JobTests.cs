@@ -31,8 +31,8 @@ namespace Scanner.Tests
                     Assert.Contains("-- Scanning done     : " + source, report);
                     Assert.Contains("-- Scanning done     : " + source, console);
                 }
-                // "Batch1" is no boolean: the failed merge flag is logged and merging is kept.
-                Assert.Contains("| Scanner | Start |", run.Log());
+                // Four fields and no merge flag: merging, and nothing logged for the flag.
+                Assert.DoesNotContain("| Scanner | Start |", run.Log());
             }
         }
 
@@ -47,10 +47,11 @@ namespace Scanner.Tests
                 string folder = Directory.CreateDirectory(Path.Combine(run.Dir, "out")).FullName;
 
                 // A production folder relative to the working directory, as the README's example has.
-                run.Start("", csv + ",out,secret,False");
+                run.Start("", csv + ",out,secret,Batch1,False");
 
                 Assert.Equal(new[] { "Folder,Inbox", "Mail,Inbox" }, File.ReadAllLines(Path.Combine(folder, "a.pst")));
                 Assert.Equal(new[] { "Folder,Sent", "Mail,Sent" }, File.ReadAllLines(Path.Combine(folder, "b.pst")));
+                Assert.Contains("-- File(s)           : 2", run.Report("Batch1"));
             }
         }
 
