@@ -22,7 +22,7 @@ namespace Scanner
         public void Start(string inputData)
         {
             List<string> files = null;
-            ScannerProcess scanerprocess = null;
+            ScannerProcess scannerProcess = null;
             string csvFile = null;
             string productionFile = null;
             string password = string.Empty;
@@ -81,13 +81,13 @@ namespace Scanner
                     {
                         // A new instance per file resets the counters and the reader and writer
                         // state for each source.
-                        scanerprocess = new ScannerProcess()
+                        scannerProcess = new ScannerProcess()
                         {
                            _string_report = reportFile
                         };
 
-                        scanerprocess.ProcessFile(files[i], productionFile, _merge, password);
-                        scanerprocess = null;
+                        scannerProcess.ProcessFile(files[i], productionFile, _merge, password);
+                        scannerProcess = null;
 
                     }
                 }
@@ -100,14 +100,14 @@ namespace Scanner
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ProdcutionFile(ref string productionFile)
+        private void ProductionFile(ref string productionFile)
         {
             try
             {
             }
             catch (Exception ex)
             {
-                Program._object_LogFile.LogError(_CLASS_NAME, " ProdcutionFile ", ex);
+                Program._object_LogFile.LogError(_CLASS_NAME, " ProductionFile ", ex);
             }
         }
         /// <summary>

@@ -38,7 +38,7 @@ namespace Scanner
         /// Set in the constructor to a "temp" folder beside the executable. The reader and each
         /// item's create parameters both use it.
         /// </summary>
-        private string _string_tempStorge;
+        private string _string_tempStorage;
         /// <summary>
         /// Path of the text report. It must be set before ProcessFile runs, because
         /// File.AppendAllLines needs a path.
@@ -99,9 +99,9 @@ namespace Scanner
 
                 #endregion
 
-                // If GetscanParams fails, it returns null and Scan receives null. The resulting
+                // If GetScanParams fails, it returns null and Scan receives null. The resulting
                 // exception is caught and logged below.
-                objScanParams = GetscanParams();
+                objScanParams = GetScanParams();
 
                 // Scan raises the item events on this object, so the counters are only final once
                 // Scan has returned.
@@ -153,7 +153,7 @@ namespace Scanner
         /// Get All Params
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private ScanParams GetscanParams()
+        private ScanParams GetScanParams()
         {
             ScanParams objScanParams = null;
             try
@@ -182,7 +182,7 @@ namespace Scanner
             }
             catch (Exception ex)
             {
-                Program._object_LogFile.LogError(_CLASS_NAME, " GetscanParams ", ex);
+                Program._object_LogFile.LogError(_CLASS_NAME, " GetScanParams ", ex);
             }
             return objScanParams;
         }
@@ -201,7 +201,7 @@ namespace Scanner
                 objNSFCreateParams = new NSFCreateParam()
                 {
                     m_strSourcePath = _file,
-                    m_strDestinationPath = _string_tempStorge,
+                    m_strDestinationPath = _string_tempStorage,
                 };
                 objNSFCreateParams.DominoClientPassword = _string_Password;
                 nsffactory = new NSFFactory();
@@ -370,7 +370,7 @@ namespace Scanner
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Object_reader_eGetPercentage(int p_iPercentatge)
+        private void Object_reader_eGetPercentage(int p_iPercentage)
         {
             try
             {
@@ -584,7 +584,7 @@ namespace Scanner
             try
             {
                 p_objCreateParams.DestinationFolderPath = "";
-                p_objCreateParams.TempStorageFolderPath = _string_tempStorge;
+                p_objCreateParams.TempStorageFolderPath = _string_tempStorage;
             }
 
             catch (Exception ex)
@@ -598,7 +598,7 @@ namespace Scanner
         /// </summary>
         public ScannerProcess()
         {
-            _string_tempStorge = Path.GetDirectoryName
+            _string_tempStorage = Path.GetDirectoryName
                 (System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\temp";
         }
     }

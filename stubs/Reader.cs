@@ -15,7 +15,7 @@ namespace TORTEZA.Reader
     public delegate void DistributionListFound(DistListItem p_objDistList);
     public delegate void ContactFound(ContactItem p_objContact);
     public delegate void CalendarFound(AppointmentItem p_objAppointment);
-    public delegate void UpdatePercentage(int p_iPercentatge);
+    public delegate void UpdatePercentage(int p_iPercentage);
     public delegate void FolderItemsCompletion(ClsFolderCompletion p_ClsFolderCompletion);
 
     public class ClsFolderCompletion { }
