@@ -54,7 +54,6 @@ namespace Scanner
         public void ProcessFile(string file, string ProductionFile, bool Merge, string password)
         {
             ScanParams objScanParams = null;
-            bool flag = false;
             try
             {
                 Program._object_LogFile.LogError(_CLASS_NAME, " SCANNING STARTED  : " + file, DateTime.Now.ToString());
@@ -105,7 +104,7 @@ namespace Scanner
 
                 // Scan raises the item events on this object, so the counters are only final once
                 // Scan has returned.
-                flag = _object_reader.Scan(objScanParams);
+                _object_reader.Scan(objScanParams);
 
                 // The counts are written after Scan finishes. A file whose scan throws gets a
                 // start block in the report but no "Scanning done" block.
@@ -225,7 +224,6 @@ namespace Scanner
         public void Writer()
         {
             CreateWriterParams objWriterParams = null;
-            object[] paramArr = null;
             PSTWriterFactory mailFactory = null;
             string destination = null;
             try
@@ -263,8 +261,6 @@ namespace Scanner
                 // 48318382080 bytes = 45 × 1024³, which is 45 GiB.
                 objWriterParams.SizeLimit = 48318382080L;
                 objWriterParams.objMode = TORTEZA.Writer.SysWriterCommon.Mode.BULK;
-                paramArr = new object[1];
-                paramArr[0] = objWriterParams;
                 _object_writer = mailFactory.CreateInstance(objWriterParams);
                 RegisterEvents_Writer();
             }
