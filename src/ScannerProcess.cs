@@ -224,12 +224,12 @@ namespace Scanner
         public void Writer()
         {
             CreateWriterParams objWriterParams = null;
-            PSTWriterFactory mailFactory = null;
+            PSTWriterFactory pstWriterFactory = null;
             string destination = null;
             try
             {
                 objWriterParams = new CreateWriterParams();
-                mailFactory = new PSTWriterFactory();
+                pstWriterFactory = new PSTWriterFactory();
                 try
                 {
                     if (!string.IsNullOrEmpty(_string_ProductionFile))
@@ -261,7 +261,7 @@ namespace Scanner
                 // 48318382080 bytes = 45 × 1024³, which is 45 GiB.
                 objWriterParams.SizeLimit = 48318382080L;
                 objWriterParams.objMode = TORTEZA.Writer.SysWriterCommon.Mode.BULK;
-                _object_writer = mailFactory.CreateInstance(objWriterParams);
+                _object_writer = pstWriterFactory.CreateInstance(objWriterParams);
                 RegisterEvents_Writer();
             }
             catch (Exception ex)
